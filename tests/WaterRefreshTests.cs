@@ -10,9 +10,7 @@ using Object = UnityEngine.Object;
 
 namespace ShoreSync.Tests
 {
-    /// <summary>
-    /// The plug-in's hooks and active instance are process-wide, so these tests run one at a time.
-    /// </summary>
+    // The plug-in's hooks and active instance are process-wide, so these tests run one at a time.
     [Collection("plugin")]
     public sealed class WaterRefreshTests : IDisposable
     {
@@ -62,9 +60,6 @@ namespace ShoreSync.Tests
             terrain.Regenerate();
         }
 
-        private static T Field<T>(object owner, string name) =>
-            (T)AccessTools.Field(owner.GetType(), name).GetValue(owner);
-
         private static float[] Rendered(WaterVolume volume) =>
             volume.gameObject.GetComponent<MeshRenderer>().material.GetFloatArray("_depth");
 
@@ -74,14 +69,15 @@ namespace ShoreSync.Tests
             Harmony.GetPatchInfo(AccessTools.Method(typeof(Heightmap), "UpdateCornerDepths"))?.Postfixes.Count > 0;
 
         [Fact]
-        public void StartWritesConfigAndRebuildRefreshesRegisteredVolume()
+        public void StartAndRebuildRefreshOnlyChangedUnforcedVolumes()
         {
             Load();
             WaterVolume volume = Water();
+            Water(0.5f);
+            Edit(Heights);
             Edit(Heights);
 
             Assert.Contains("Enabled = True", File.ReadAllText(Config));
-            Assert.Equal(Edited, Field<float[]>(volume, "m_normalizedDepth"));
             Assert.Equal(Edited, Rendered(volume));
             Assert.Equal(1, Refreshes());
         }
@@ -104,15 +100,14 @@ namespace ShoreSync.Tests
             WaterRefresh refresh = Load();
             Edit(Heights);
             WaterVolume volume = Water(terrain: terrain);
-            GameObject water = volume.gameObject;
             Assert.Equal(0, Refreshes());
 
-            water.SetActive(false);
-            Assert.Empty(Field<IDictionary>(refresh, "byTerrain"));
+            volume.gameObject.SetActive(false);
+            Assert.Empty((IDictionary)AccessTools.Field(typeof(WaterRefresh), "byTerrain").GetValue(refresh));
             Edit(Heights.Reverse().ToArray());
             Assert.Equal(Edited, Rendered(volume));
 
-            water.SetActive(true);
+            volume.gameObject.SetActive(true);
             Assert.Equal(Edited.Reverse(), Rendered(volume));
         }
 
@@ -121,8 +116,7 @@ namespace ShoreSync.Tests
         {
             Load();
             WaterVolume good = Water();
-            WaterVolume bad = Water();
-            AccessTools.Field(typeof(WaterVolume), "m_normalizedDepth").SetValue(bad, new float[2]);
+            AccessTools.Field(typeof(WaterVolume), "m_normalizedDepth").SetValue(Water(), new float[2]);
             Edit(Heights);
             Edit(Heights.Reverse().ToArray());
 
@@ -140,18 +134,6 @@ namespace ShoreSync.Tests
 
             Assert.False(Patched());
             Assert.Equal(Deep, Rendered(volume));
-        }
-
-        [Fact]
-        public void ForcedAndUnchangedVolumesAreSkipped()
-        {
-            Load();
-            Water(0.5f);
-            Water();
-            Edit(Heights);
-            Edit(Heights);
-
-            Assert.Equal(1, Refreshes());
         }
 
         [Fact]

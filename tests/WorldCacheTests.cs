@@ -3,18 +3,17 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using Xunit;
+using Zone = (int x, int z, float[] heights, byte[] quality);
 
 namespace ShoreSync.Tests
 {
     public sealed class WorldCacheTests
     {
         private const int Samples = WorldCache.Side * WorldCache.Side;
-        /// <summary>
-        /// One zone's x, z and heights, all zero.
-        /// </summary>
-        private static readonly byte[] Zone = new byte[8 + Samples * 2];
+        // One zone's x, z and heights, all zero.
+        private static readonly byte[] Empty = new byte[8 + Samples * 2];
 
-        private static List<(int x, int z, float[] heights, byte[] quality)> Read(int format, int zones, IEnumerable<byte> body)
+        private static List<Zone> Read(int format, int zones, IEnumerable<byte> body)
         {
             var stream = new MemoryStream();
             using (var writer = new BinaryWriter(new GZipStream(stream, CompressionLevel.Fastest, true)))
@@ -27,9 +26,9 @@ namespace ShoreSync.Tests
             return Read(stream);
         }
 
-        private static List<(int x, int z, float[] heights, byte[] quality)> Read(Stream input)
+        private static List<Zone> Read(Stream input)
         {
-            var zones = new List<(int, int, float[], byte[])>();
+            var zones = new List<Zone>();
             WorldCache.Read(input, (x, z, heights, quality) => zones.Add((x, z, heights, quality)));
             return zones;
         }
@@ -51,15 +50,15 @@ namespace ShoreSync.Tests
             Assert.Equal((4, -5), (zone.x, zone.z));
             Assert.Equal(heights, zone.heights);
             Assert.Equal(quality, zone.quality);
-            Assert.All(Assert.Single(Read(1, 1, Zone)).quality, sample => Assert.Equal(0, sample));
+            Assert.All(Assert.Single(Read(1, 1, Empty)).quality, sample => Assert.Equal(0, sample));
         }
 
         [Fact]
         public void ReadRejectsBadFormatCountCoverageAndTrailingData()
         {
-            Assert.Throws<InvalidDataException>(() => Read(3, 0, Zone));
-            Assert.Throws<InvalidDataException>(() => Read(2, -1, Zone));
-            Assert.Throws<InvalidDataException>(() => Read(2, 1, Zone.Append((byte)242)));
+            Assert.Throws<InvalidDataException>(() => Read(3, 0, Empty));
+            Assert.Throws<InvalidDataException>(() => Read(2, -1, Empty));
+            Assert.Throws<InvalidDataException>(() => Read(2, 1, Empty.Append((byte)242)));
             Assert.Throws<InvalidDataException>(() => Read(2, 0, new byte[1]));
         }
 
